@@ -156,7 +156,8 @@ namespace UnityEngine
         public void Play(string stateName)
         {
             playing = stateName;
-            World.Print("play " + name + ": " + stateName);
+            string owner = controller != null && controller.name != "" ? controller.name + " " : "";
+            World.Print("play " + owner + name + ": " + stateName);
             if (controller == null || !controller.Base.states.ContainsKey(stateName))
             {
                 return;
