@@ -144,7 +144,7 @@ namespace Play
             st.spriteHolder = body.AddComponent<SpriteRenderer>();
             body.AddComponent<AnimatorHook>();
             GameObject hit = Make.Obj("Hit", body.transform);
-            Make.Box(hit, 0.5f, 0.5f, 0.5f, 0.5f, true, hitLayer);
+            Make.Box(hit, 0.7f, 0.5f, 0.6f, 0.5f, true, hitLayer);
             st.hitBoxes = new HitBox[] { hit.AddComponent<HitBox>() };
             st.animController = new AnimatorOverrideController();
             st.animController.runtimeAnimatorController = controller;

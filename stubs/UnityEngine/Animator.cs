@@ -219,6 +219,7 @@ namespace UnityEngine
             float from = stateTime;
             float to = stateTime + dt * speed;
             bool ended = to >= clip.length;
+            stateTime = ended ? clip.length : to;
             FireEvents(clip, from, ended ? clip.length + 0.0001f : to);
             if (state != current || !isActiveAndEnabled)
             {
@@ -226,7 +227,6 @@ namespace UnityEngine
             }
             if (!ended)
             {
-                stateTime = to;
                 ApplyCurves(clip, stateTime);
                 return;
             }

@@ -63,6 +63,7 @@ namespace JALMENIA.BB
             hitBox.damage = damage;
             anim.enabled = true;
             hitBox.enabled = true;
+            hitBox.canDoDamage = true;
             hitBox.onHit = Close;
             move = true;
         }
