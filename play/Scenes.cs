@@ -204,7 +204,8 @@ namespace Play
         }
 
         /// <summary>
-        /// A stage: its LevelManager with spawns and limits, the floor, and the background layers.
+        /// A stage: its LevelManager with spawns and limits and, under it, the floor and the
+        /// background layers.
         /// </summary>
         static void Stage()
         {
@@ -213,9 +214,9 @@ namespace Play
             lvl.maxX = 2;
             lvl.spawn1 = Make.Obj("spawn1", lvl.transform, -1.5f, 0.5f).transform;
             lvl.spawn2 = Make.Obj("spawn2", lvl.transform, 1.5f, 0.5f).transform;
-            Make.Box(Make.Obj("Floor", null, 0, -2.5f), 40, 5, 0, 0, false, 0);
+            Make.Box(Make.Obj("Floor", lvl.transform, 0, -2.5f), 40, 5, 0, 0, false, 0);
 
-            GameObject back = Make.Obj("Background", null);
+            GameObject back = Make.Obj("Background", lvl.transform);
             Make.Add<followCamera>("Sky", back.transform, 0, 2);
             Make.Add<ParalaxHolder>("Hills", back.transform, 0, 1).offset = 2;
             Make.Add<JALMENIA.BB.Scroller>("Clouds", back.transform, 0, 2.5f);

@@ -753,8 +753,7 @@ namespace JALMENIA.BB
                 AudioManager.singleton.PlayAnnounce("sudden");
                 gameStarted = true;
                 isSuddenDeath = true;
-                inp1.EnableInput();
-                inp2.EnableInput();
+                EnableControllers();
                 yield break;
             }
 
@@ -1348,7 +1347,7 @@ namespace JALMENIA.BB
                 hs2.Play(Statics.NumToString(one));
                 hs3.Play(Statics.NumToString(0));
             }
-            if(highscoreTimer >= 100 && highscoreTimer < 999)
+            if(highscoreTimer >= 100 && highscoreTimer <= 999)
             {
                 int one = 0, two = 0, three = 0;
                 if (ints.Length == 1)
