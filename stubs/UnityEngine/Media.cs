@@ -50,7 +50,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool isPlaying;
         [SerializeField]
         float m_Volume = 1;
 
@@ -62,13 +61,11 @@ namespace UnityEngine
 
         public void Play()
         {
-            isPlaying = true;
             World.Print("sound " + name + ": " + (clip != null ? clip.name : "none"));
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

@@ -351,8 +351,6 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public float normalizedTime;
-        public float length;
     }
 
     [AttributeUsage(AttributeTargets.Field)]

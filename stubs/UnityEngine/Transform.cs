@@ -83,16 +83,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         /// <summary>
         /// Finds a descendant by name, depth first.
         /// </summary>

@@ -31,7 +31,7 @@ namespace UnityEngine
         internal static string activeScene = "";
         static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
-        public static void Print(string line)
+        internal static void Print(string line)
         {
             if (Trace)
             {
