@@ -69,7 +69,7 @@ namespace Play
 
             // The camera rig: the holder eases between the fighters, the camera shakes.
             CameraHolder holder = Make.Add<CameraHolder>("CameraHolder", null);
-            GameObject cam = Make.Obj("Main Camera", holder.transform, 0, 0.87f);
+            GameObject cam = Make.Obj("Main Camera", holder.transform);
             cam.transform.localPosition = new Vector3(0, 0.87f, -10);
             cam.AddComponent<Camera>().orthographicSize = 1.2f;
             cam.AddComponent<ShakeCamera>();
