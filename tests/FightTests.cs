@@ -9,8 +9,6 @@ namespace Tests
 {
     public class FightTests
     {
-        static AudioManager am { get { return AudioManager.singleton; } }
-
         /// <summary>
         /// Versus with the given selector keys (player 1 starts on merkel, player 2 on lidner).
         /// </summary>
@@ -23,17 +21,6 @@ namespace Tests
             }
             Keys("C");
             Keys("I");
-            Keys("C");
-            Wait(5);
-        }
-
-        static void ToArcadeMatch()
-        {
-            ToModeMenu();
-            Keys("C");
-            Wait(0.6f);
-            Keys("C");
-            Wait(0.1f);
             Keys("C");
             Wait(5);
         }

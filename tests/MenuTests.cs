@@ -8,8 +8,6 @@ namespace Tests
 {
     public class MenuTests
     {
-        static AudioManager am { get { return AudioManager.singleton; } }
-
         static void TitleShown()
         {
             Assert.True(ss.introHasFinished);

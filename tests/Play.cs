@@ -14,6 +14,7 @@ namespace Tests
     {
         public static GameManager gm { get { return GameManager.singleton; } }
         public static SelectScreenManager ss { get { return SelectScreenManager.singleton; } }
+        public static AudioManager am { get { return AudioManager.singleton; } }
 
         /// <summary>
         /// Loads the main scene with a fixed seed and runs its first frame.
@@ -74,6 +75,21 @@ namespace Tests
             ToVersusSelect();
             Keys("C");
             Keys("I");
+            Keys("C");
+            Wait(5);
+        }
+
+        /// <summary>
+        /// Arcade: player 1 picks merkel against the first progression entry; waits until the
+        /// match is under control.
+        /// </summary>
+        public static void ToArcadeMatch()
+        {
+            ToModeMenu();
+            Keys("C");
+            Wait(0.6f);
+            Keys("C");
+            Wait(0.1f);
             Keys("C");
             Wait(5);
         }

@@ -8,19 +8,6 @@ namespace Tests
 {
     public class RoundTests
     {
-        static AudioManager am { get { return AudioManager.singleton; } }
-
-        static void ToArcadeMatch()
-        {
-            ToModeMenu();
-            Keys("C");
-            Wait(0.6f);
-            Keys("C");
-            Wait(0.1f);
-            Keys("C");
-            Wait(5);
-        }
-
         static void WinRound(StateManager loser, float wait)
         {
             loser.health = 0;
