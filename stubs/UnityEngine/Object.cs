@@ -60,24 +60,19 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            GameObject clone = World.Clone(source);
-            if (original is Component oc)
-            {
-                return clone.GetComponent(oc.GetType()) as T;
-            }
-            return clone as T;
+            return Copy(original, false, Vector3.zero);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject source = original is Component c ? c.gameObject : original as GameObject;
-            GameObject clone = World.Clone(source, true, position);
-            if (original is Component oc)
-            {
-                return clone.GetComponent(oc.GetType()) as T;
-            }
-            return clone as T;
+            return Copy(original, true, position);
+        }
+
+        static T Copy<T>(T original, bool place, Vector3 position) where T : Object
+        {
+            Component c = original as Component;
+            GameObject clone = World.Clone(c != null ? c.gameObject : original as GameObject, place, position);
+            return c != null ? clone.GetComponent(c.GetType()) as T : clone as T;
         }
 
         public static void Destroy(Object o)

@@ -167,16 +167,19 @@ namespace UnityEngine
             }
         }
 
-        static void CollectComponents(GameObject g, List<Component> list)
+        /// <summary>
+        /// The components of g and of its descendants that are active themselves.
+        /// </summary>
+        static void CollectComponents(GameObject g, List<Component> list, bool root = true)
         {
-            if (!g.activeSelf && list.Count > 0)
+            if (!root && !g.activeSelf)
             {
                 return;
             }
             list.AddRange(g.components);
             for (int i = 0; i < g.transform.children.Count; i++)
             {
-                CollectComponents(g.transform.children[i].gameObject, list);
+                CollectComponents(g.transform.children[i].gameObject, list, false);
             }
         }
 
@@ -394,7 +397,7 @@ namespace UnityEngine
         /// Clones a hierarchy, copying public and [SerializeField] fields (not delegates), with
         /// references into the original hierarchy pointed at the clones.
         /// </summary>
-        internal static GameObject Clone(GameObject source, bool place = false, Vector3 position = default(Vector3))
+        internal static GameObject Clone(GameObject source, bool place, Vector3 position)
         {
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject root = CloneObject(source, null, map);
