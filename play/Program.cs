@@ -102,8 +102,8 @@ namespace Play
         }
 
         /// <summary>
-        /// The screens shown now and, in a match, the clock and each fighter's health, power and
-        /// round wins.
+        /// The screens shown now, the sound icon and the screen size and, in a match, the clock and
+        /// each fighter's health, power and round wins.
         /// </summary>
         public static string Look()
         {
@@ -120,7 +120,7 @@ namespace Play
                     sb.Append(" " + screens[i].name);
                 }
             }
-            sb.Append("\n");
+            sb.Append("\n  sound " + ss.soundOptions.sprite.name + ", screen " + Screen.width + "x" + Screen.height + "\n");
             if (ss.introCanvas.activeInHierarchy)
             {
                 sb.Append("  mode: " + ss.modeImage.sprite.name + (ss.modeImage.color == ss.orange ? " (selected)" : "") + "\n");

@@ -116,7 +116,7 @@ namespace Play
             ss.selectCanvas = select.gameObject;
             gm.vsScreenCanvas = vs.gameObject;
             gm.gameCanvas = game.gameObject;
-            gm.selectScreenCanvas = Canvas("selectScreenCanvas", all.transform);
+            gm.selectScreenCanvas = select.gameObject;
             select.gameObject.SetActive(false);
             vs.gameObject.SetActive(false);
 

@@ -317,7 +317,7 @@ namespace Tests
             Assert.Equal("close", ss.sl2_overlay.playing);
             gm.InitForSelectScreen();
             Assert.False(gm.gameCanvas.activeSelf);
-            Assert.True(gm.selectScreenCanvas.activeSelf);
+            Assert.True(ss.selectCanvas.activeSelf);
         }
     }
 }

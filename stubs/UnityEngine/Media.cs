@@ -59,9 +59,15 @@ namespace UnityEngine
             set { m_Volume = Mathf.Clamp01(value); }
         }
 
+        /// <summary>
+        /// Printed only when heard: a source at volume 0 is silent.
+        /// </summary>
         public void Play()
         {
-            World.Print("sound " + name + ": " + (clip != null ? clip.name : "none"));
+            if (m_Volume > 0)
+            {
+                World.Print("sound " + name + ": " + (clip != null ? clip.name : "none"));
+            }
         }
 
         public void Stop()
