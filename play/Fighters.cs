@@ -149,6 +149,7 @@ namespace Play
             st.animController = new AnimatorOverrideController();
             st.animController.runtimeAnimatorController = controller;
             st.fxHitPrefab = fxHit;
+            st.a_speed = 1;
             st.j_force = 4;
             st.shculz_jump = 4;
             st.defaultColor = Color.white;

@@ -84,6 +84,11 @@ namespace Tests
             Assert.True(P1.lookingLeft);
             Assert.Equal(-1, P1.transform.localScale.x);
             Assert.Equal(1, P2.transform.localScale.x);
+
+            // A jump keeps its run-up in the air, without gaining on it.
+            Keys("W A");
+            Assert.True(Until(() => P1.anim.playing == "Jump Land"));
+            Assert.InRange(X(P1), 1.3f, 1.9f);
         }
 
         [Fact]
@@ -380,17 +385,35 @@ namespace Tests
         }
 
         [Fact]
-        public void UppercutLaunchesTheOpponentAndSchultzAnimatesAgainOnLanding()
+        public void LaunchingSpecialsUpCloseHitOnceAndTheUppercutBlendsOrWaitsForLanding()
         {
+            // Wagen's jump special: one launching hit, then Wagen lands.
+            Match("D S", "");
+            Keys("D 1");
+            P1.power = 100;
+            Keys("B");
+            Assert.True(Until(() => P2.health < 100));
+            Assert.Equal("Hurt Jump", P2.anim.playing);
+            Assert.True(Until(() => P1.anim.playing == "Jump Land"));
+            Assert.Equal(80, P2.health);
+
+            // Schultz's uppercut up close launches and blends; a miss leaves him still until he lands.
             Match("S", "");
             Keys("D 1");
             P1.power = 100;
             Keys("B");
             Assert.True(Until(() => P2.health < 100));
             Assert.Equal("Hurt Jump", P2.anim.playing);
+            Assert.Equal("schulz_special_1_hit", P1.anim.playing);
+            Frames(1);
+            Assert.NotEqual(0, CameraHolder.singleton.camTrans.localPosition.x);
             Frames(10);
             Assert.False(P2.onGround);
             Assert.True(P2.transform.position.y > 0.5f);
+            Wait(2);
+            Keys("A 1");
+            P1.power = 100;
+            Keys("B");
             Assert.True(Until(() => !P1.anim.enabled));
             Assert.True(P1.transform.position.y > 0.5f);
             Assert.True(Until(() => P1.anim.enabled));

@@ -126,6 +126,7 @@ namespace UnityEngine
         public string playing;
         AnimatorState state;
         float stateTime;
+        bool entered;
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
         Dictionary<string, float> floats = new Dictionary<string, float>();
 
@@ -176,6 +177,7 @@ namespace UnityEngine
             }
             playing = stateName;
             stateTime = 0;
+            entered = true;
             SendToBehaviours(state, "enter");
         }
 
@@ -200,8 +202,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Advances the state by dt x speed: behaviours update, events in the passed time fire,
-        /// curves switch children, and at the clip's end the state loops or goes on.
+        /// Advances the state by dt x speed: behaviours update, events that the clip time reaches
+        /// fire (time 0 in the first update of the state), curves switch children, and at the
+        /// clip's end the state loops or goes on.
         /// </summary>
         internal void Tick(float dt)
         {
@@ -216,11 +219,12 @@ namespace UnityEngine
             {
                 return;
             }
-            float from = stateTime;
+            float from = entered ? -1 : stateTime;
             float to = stateTime + dt * speed;
             bool ended = to >= clip.length;
+            entered = false;
             stateTime = ended ? clip.length : to;
-            FireEvents(clip, from, ended ? clip.length + 0.0001f : to);
+            FireEvents(clip, from, stateTime);
             if (state != current || !isActiveAndEnabled)
             {
                 return;
@@ -233,7 +237,7 @@ namespace UnityEngine
             if (clip.loop)
             {
                 stateTime = clip.length > 0 ? to % clip.length : 0;
-                FireEvents(clip, 0, stateTime);
+                FireEvents(clip, -1, stateTime);
                 ApplyCurves(clip, stateTime);
             }
             else if (current.next != null)
@@ -254,7 +258,7 @@ namespace UnityEngine
             for (int i = 0; i < clip.events.Count; i++)
             {
                 AnimationEvent e = clip.events[i];
-                if (e.time >= from && e.time < to)
+                if (e.time > from && e.time <= to)
                 {
                     SendEvent(e);
                     if (state != current || !isActiveAndEnabled)
