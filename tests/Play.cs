@@ -86,10 +86,22 @@ namespace Tests
         public static void ToArcadeMatch()
         {
             ToModeMenu();
+            ArcadeFromModeMenu("");
+        }
+
+        /// <summary>
+        /// From the mode menu, arcade: player 1 moves the selector by the given keys and picks.
+        /// </summary>
+        public static void ArcadeFromModeMenu(string selectorKeys)
+        {
             Keys("C");
             Wait(0.6f);
             Keys("C");
             Wait(0.1f);
+            if (selectorKeys != "")
+            {
+                Keys(selectorKeys);
+            }
             Keys("C");
             Wait(5);
         }

@@ -128,9 +128,13 @@ namespace Tests
         }
 
         [Fact]
-        public void EscapeInAMatchGoesBackToTheModeMenu()
+        public void EscapeInAMatchGoesBackToTheModeMenuLeavingNoSuddenDeathOrSlowMotion()
         {
-            ToArcadeMatch();
+            ToModeMenu();
+            ArcadeFromModeMenu("S");
+            gm.actualTime = 1;
+            Wait(3.2f);
+            Assert.True(gm.isSuddenDeath);
             GameObject match = gm.destroyablesParent;
             Keys("Escape");
             Assert.False(gm.inp1.gameStarted);
@@ -141,6 +145,22 @@ namespace Tests
             Assert.True(match == null);
             Assert.True(ss.introCanvas.activeSelf);
             Assert.Equal("mx_titel", am.stageSound.clip.name);
+
+            // The next match has its clock again; Escape during the train puts time back.
+            ArcadeFromModeMenu("S");
+            Wait(1.1f);
+            Assert.True(gm.actualTime < gm.maxTime);
+            P1.power = 150;
+            Keys("B");
+            for (int i = 0; i < 400 && Time.timeScale == 1; i++)
+            {
+                Frames(1);
+            }
+            Assert.Equal(0.5f, Time.timeScale);
+            Keys("Escape");
+            Wait(6);
+            Assert.True(ss.introCanvas.activeSelf);
+            Assert.Equal(1, Time.timeScale);
         }
 
         [Fact]
@@ -181,6 +201,19 @@ namespace Tests
             Wait(4.5f);
             Assert.Equal("final_round", gm.announcerAnimator.playing);
             Assert.Equal("final", am.announcer.clip.name);
+
+            // A KO in the frame the clock runs out ends the deciding round once.
+            Wait(1.6f);
+            gm.actualTime = 1;
+            typeof(GameManager).GetField("internalTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm, 1f);
+            P2.health = 0;
+            Frames(1);
+            Assert.Equal("time_over", gm.announcerAnimator.playing);
+            Wait(2.1f);
+            Assert.Equal("name_wins", gm.announcerAnimator.playing);
+            Assert.True(gm.winsLeft[1].gameObject.activeSelf);
+            Wait(2);
+            Assert.Equal("game_over", gm.announcerAnimator.playing);
         }
 
         [Fact]

@@ -232,7 +232,8 @@ namespace JALMENIA.BB
             if (!isSuddenDeath)
             {
                 // Sudden death has no clock. Otherwise the clock runs only while time is left, and
-                // at 0 Timeout fires once because gameStarted becomes false.
+                // at 0 Timeout fires once because gameStarted becomes false; that frame ends there,
+                // so a KO in it does not end the round a second time.
                 if (actualTime > 0)
                 {
                     internalTimer += Time.deltaTime;
@@ -250,6 +251,7 @@ namespace JALMENIA.BB
                     if(actualTime <= 0)
                     {
                         Timeout();
+                        return;
                     }
                 }
             }
@@ -890,6 +892,9 @@ namespace JALMENIA.BB
             {
                 Destroy(destroyablesParent);
             }
+            // The match's slow motion and sudden death end with it.
+            DisableSlowMotion();
+            isSuddenDeath = false;
             gameCanvas.gameObject.SetActive(false);
             fader.gameObject.SetActive(false);
             LoadBackToMenu();
