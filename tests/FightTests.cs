@@ -85,10 +85,15 @@ namespace Tests
             Assert.Equal(-1, P1.transform.localScale.x);
             Assert.Equal(1, P2.transform.localScale.x);
 
-            // A jump keeps its run-up in the air, without gaining on it.
+            // A jump keeps its run-up in the air, without gaining on it, at any air speed.
             Keys("W A");
             Assert.True(Until(() => P1.anim.playing == "Jump Land"));
             Assert.InRange(X(P1), 1.3f, 1.9f);
+            Wait(0.5f);
+            P1.a_speed = 2;
+            Keys("W A");
+            Assert.True(Until(() => P1.anim.playing == "Jump Land"));
+            Assert.InRange(X(P1), 0, 1);
         }
 
         [Fact]
@@ -207,6 +212,7 @@ namespace Tests
             {
                 Frames(1);
                 attacked |= P2.anim.playing.StartsWith("Attack");
+                Assert.False(ai.inp1 && ai.inp2);
             }
             Assert.True(attacked);
             Assert.True(X(P2) < 1);

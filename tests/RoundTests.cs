@@ -40,6 +40,19 @@ namespace Tests
             Assert.Equal("ko", gm.announcerAnimator.playing);
             Wait(1.5f);
             Assert.True(gm.winsLeft[0].gameObject.activeSelf);
+
+            // A tie-breaking hit that takes the last health ends the round once.
+            Wait(6);
+            P1.health = 5;
+            P2.health = 5;
+            gm.actualTime = 1;
+            Wait(3.2f);
+            Assert.True(gm.isSuddenDeath);
+            Keys("D 1.2");
+            Keys("C");
+            Wait(1.8f);
+            Assert.True(gm.winsLeft[1].gameObject.activeSelf);
+            Assert.Equal("name_wins", gm.announcerAnimator.playing);
         }
 
         [Fact]
@@ -135,6 +148,7 @@ namespace Tests
             gm.actualTime = 1;
             Wait(3.2f);
             Assert.True(gm.isSuddenDeath);
+            Assert.True(gm.aiHandler2.gameStarted);
             GameObject match = gm.destroyablesParent;
             Keys("Escape");
             Assert.False(gm.inp1.gameStarted);

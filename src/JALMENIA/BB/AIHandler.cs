@@ -278,6 +278,10 @@ namespace JALMENIA.BB
                 }
             }
 
+            // Each step's roll replaces the last one's, so one attack button is held at a time.
+            inp1 = false;
+            inp2 = false;
+            inp3 = false;
             int r2 = GetRan();
             if (r2 < 50)
             {

@@ -55,9 +55,9 @@ namespace JALMENIA.BB
 				int w = CalculateWeight(behaviors[i], ai);
 				totalWeight += w;
 			}
-            // The upper bound is exclusive, so v runs 0..totalWeight inclusive. With weights 50,
-            // 15, 20, v may be 0..85; v = 85 matches no entry and falls back to index 0.
-            int v = Random.Range(0, totalWeight + 1);
+            // The upper bound is exclusive, so v runs 0..totalWeight - 1 and always falls in one
+            // entry's share. With weights 50, 15, 20, v may be 0..84.
+            int v = Random.Range(0, totalWeight);
 			int candWeight = 0;
 			for (int i = 0; i < behaviors.Length; i++)
 			{

@@ -259,12 +259,13 @@ namespace JALMENIA.BB
             else
             {
                 // In sudden death the round ends on the first hit that makes the two healths
-                // differ.
+                // differ, once, even when that hit takes the last health.
                 if(player1.health != player2.health)
                 {
                     gameStarted = false;
                     KO();
                     isSuddenDeath = false;
+                    return;
                 }
             }
 

@@ -123,9 +123,9 @@ namespace JALMENIA.BB
             dm2.SetActive(false);
 
             startPosition = sp1;
-            top.position = startPosition;
-            bottom.position = startPosition;
-            middle.position = startPosition;
+            top.localPosition = startPosition;
+            bottom.localPosition = startPosition;
+            middle.localPosition = startPosition;
             targetPosition = tp1;
 
             t1 = 0;

@@ -80,10 +80,10 @@ namespace JALMENIA.BB
                 {
                     // The launch (5 up, Hurt Jump on body and shadow, ground and crouch flags
                     // cleared) runs before the invisibility and noDamage returns below and is
-                    // skipped only for noDamage targets.
+                    // skipped for invisible and noDamage targets, which take no hit.
                     if (addForceUpOnEnemy)
                     {
-                        if (!enemyStates.noDamage)
+                        if (!enemyStates.noDamage && !enemyStates.isInvisible)
                         {
                             enemyStates.damageVelocity += Vector2.up * 5;
                             enemyStates.anim.Play("Hurt Jump");

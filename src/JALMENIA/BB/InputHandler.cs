@@ -262,6 +262,11 @@ namespace JALMENIA.BB
 			inp1 = (Input.GetButton (CombineInput (a1)) || Input.GetButton(CombineInput2(a1)));
 			inp2 = (Input.GetButton (CombineInput (a2)) || Input.GetButton(CombineInput2(a2)));
 			inp3 = (Input.GetButton (CombineInput (a3)) || Input.GetButton(CombineInput2(a3)));
+
+			// Down wins over up here too.
+			if(down){
+				up = false;
+			}
 		}
 
 		void UpdateStates ()

@@ -492,6 +492,8 @@ namespace JALMENIA.BB
 			isLoading = false;
 			player1pos = new Vector2(0,0);
 			player2pos = new Vector2(1,0);
+			p1prev = player1pos;
+			p2prev = player2pos;
 			SetOnPosition (Selector1, player1pos, true);
 			SetOnPosition (Selector2, player2pos, false);
 			modeImage.color = Color.white;

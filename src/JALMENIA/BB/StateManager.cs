@@ -595,6 +595,10 @@ namespace JALMENIA.BB
             if (!moveLeft && !moveRight && onGround)
                 v.x = 0;
 
+            // In the air with no direction held, the kept x is not scaled again.
+            if (!moveLeft && !moveRight && !onGround)
+                return v;
+
             float speed =0;
             if(!isGrune)
             {
