@@ -144,7 +144,7 @@ namespace JALMENIA.BB
 		{
             st.specialIsGrounded = true;
             //initialize merkel here.
-            st.projectile = GameObject.Instantiate(merkelProjectile) as GameObject;
+            st.projectile = GameObject.Instantiate(merkelProjectile);
             // The component must be set up via Init before the object is deactivated and
             // reparented.
             FallingProjectile fp = st.projectile.GetComponent<FallingProjectile>();
@@ -155,7 +155,7 @@ namespace JALMENIA.BB
             st.projectile.gameObject.SetActive(false);
             st.projectile.transform.parent = GameManager.singleton.destroyablesParent.transform;
 
-            st.projectile2 = GameObject.Instantiate(merkelWave) as GameObject;
+            st.projectile2 = GameObject.Instantiate(merkelWave);
             // The wave is parented to the camera at local z 5 so it stays in view; because it is
             // not under destroyablesParent it is tracked in destroyThis instead.
             st.projectile2.transform.parent = CameraHolder.singleton.camTrans;
@@ -172,7 +172,7 @@ namespace JALMENIA.BB
         void WagenInit(StateManager st)
         {
             // Unlike the other fighters, the tower is left unparented at the scene root.
-            st.projectile = GameObject.Instantiate(wagenTower) as GameObject;
+            st.projectile = GameObject.Instantiate(wagenTower);
             WagenTower p = st.projectile.GetComponent<WagenTower>();
             p.Init(st);
             st.projectile.SetActive(false);
@@ -182,14 +182,14 @@ namespace JALMENIA.BB
         {
             st.specialIsGrounded = true;
             //initialize lidner here
-            st.projectile = GameObject.Instantiate(lidnerProjectile1) as GameObject;
+            st.projectile = GameObject.Instantiate(lidnerProjectile1);
             Projectile p = st.projectile.GetComponent<Projectile>();
             p.Init(st);
             st.projectile.gameObject.SetActive(false);
             st.projectile.transform.parent = GameManager.singleton.destroyablesParent.transform;
 
             //grashopper init
-            st.projectile2 = GameObject.Instantiate(lidnerGrasshoper) as GameObject;
+            st.projectile2 = GameObject.Instantiate(lidnerGrasshoper);
             Grasshoper g = st.projectile2.GetComponent<Grasshoper>();
             g.Init(st);
             st.projectile2.gameObject.SetActive(false);
@@ -200,7 +200,7 @@ namespace JALMENIA.BB
 
         void Schultz_Init(StateManager st)
         {
-            st.projectile = GameObject.Instantiate(schultz_train) as GameObject;
+            st.projectile = GameObject.Instantiate(schultz_train);
             Train p = st.projectile.GetComponent<Train>();
             p.Init(st);
             st.projectile.gameObject.SetActive(false);
@@ -212,7 +212,7 @@ namespace JALMENIA.BB
         {
             st.specialIsGrounded = true;
 
-            st.projectile = GameObject.Instantiate(gaulandProjectile) as GameObject;
+            st.projectile = GameObject.Instantiate(gaulandProjectile);
             Gnome g = st.projectile.GetComponent<Gnome>();
             g.Init(st);
             st.projectile.gameObject.SetActive(false);
@@ -220,7 +220,7 @@ namespace JALMENIA.BB
 
             // The second object is only instantiated and hidden; it gets no Init here and no
             // parent.
-            st.projectile2 = GameObject.Instantiate(gaulGnome) as GameObject;
+            st.projectile2 = GameObject.Instantiate(gaulGnome);
             st.projectile2.SetActive(false);
 
             st.isGauland = true;

@@ -583,7 +583,7 @@ namespace JALMENIA.BB
         /// Direction is ±1, then scaled by a speed chosen by ground state, crouch and character. If
         /// both directions are held, right wins. In the air with no input, x is kept.
         /// </summary>
-        Vector2 Movement(Vector3 curVel)
+        Vector2 Movement(Vector2 curVel)
         {
             Vector2 v = curVel;
             if (moveLeft)
