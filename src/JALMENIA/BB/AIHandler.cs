@@ -225,8 +225,7 @@ namespace JALMENIA.BB
                 right = true;
             }
 
-            float dis = distanceFromTarget;
-            if (dis < 1)
+            if (distanceFromTarget < 1)
             {
                 interuptCycle = true;
             }

@@ -118,8 +118,7 @@ namespace JALMENIA.BB
 
 		int w_CloseGap(AIBehavior b, AIHandler ai)
 		{
-			float dist = ai.distanceFromTarget;
-			if (dist > 1)
+			if (ai.distanceFromTarget > 1)
 			{
 				b.weight = 50;
 			}
@@ -132,8 +131,7 @@ namespace JALMENIA.BB
 		
 		int w_RaiseGap(AIBehavior b, AIHandler ai)
 		{
-			float dist = ai.distanceFromTarget;
-			if (dist > 3)
+			if (ai.distanceFromTarget > 3)
 			{
 				b.weight = 0;
 			}

@@ -100,9 +100,8 @@ namespace JALMENIA.BB
 			int i = GetIntFromId(id);
 			AudioFX fx = sounds.audioFxs[i];
 
-			AudioSource source = announcer;
-			source.clip = fx.clip;
-			source.Play();
+			announcer.clip = fx.clip;
+			announcer.Play();
 		}
 
 		public void PlayFxGeneral(string id)
@@ -110,9 +109,8 @@ namespace JALMENIA.BB
 			int i = GetIntFromId(id);
 			AudioFX fx = sounds.audioFxs[i];
 
-			AudioSource source = fx_general;
-			source.clip = fx.clip;
-			source.Play();
+			fx_general.clip = fx.clip;
+			fx_general.Play();
 		}
 
 		public void PlayPlayerFx(string id, bool isPlayer1)

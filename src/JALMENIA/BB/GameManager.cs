@@ -107,7 +107,7 @@ namespace JALMENIA.BB
         public void DisableSlowMotion()
         {
             // Puts time back to normal speed. EnableSlowMotion halves it.
-            Time.timeScale = 01f;
+            Time.timeScale = 1f;
         }
 
         void Start()
@@ -642,8 +642,7 @@ namespace JALMENIA.BB
                 num = num / 10;
             }
             listOfInts.Reverse();
-            int[] arr = listOfInts.ToArray();
-         return arr;
+            return listOfInts.ToArray();
         }
 
 

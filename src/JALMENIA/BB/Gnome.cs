@@ -53,7 +53,7 @@ namespace JALMENIA.BB
             hitBox.onHit = OnHit;
             hitBox.damage = 20;
             anim.enabled = true;
-            hitBox.enabled = true;;
+            hitBox.enabled = true;
             move = true;
             anim.Play("projectile_loop");
         }

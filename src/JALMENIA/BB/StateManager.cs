@@ -413,7 +413,7 @@ namespace JALMENIA.BB
             }
             // Every later step edits this copy, and it is written back to rigid only once at the
             // end of Tick.
-            Vector2 v = rigid.velocity; ;
+            Vector2 v = rigid.velocity;
 
             //handle inputs   
             if (canMove && !attacking && !isInvisible )
@@ -478,9 +478,7 @@ namespace JALMENIA.BB
             {
                 // Without control, a grounded fighter stops sliding, but a fighter in the air
                 // keeps its momentum.
-                Vector3 vv = v;
-                vv.x = 0;
-                v = vv;
+                v.x = 0;
             }
 
             // disabling colliders
@@ -511,9 +509,7 @@ namespace JALMENIA.BB
 
             if (noVelocity)
             {
-                Vector3 noV = v;
-                    noV.x = 0;
-                v = noV;
+                v.x = 0;
             }
 
             if (damageVelocity != Vector2.zero)
