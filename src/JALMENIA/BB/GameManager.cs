@@ -398,29 +398,29 @@ namespace JALMENIA.BB
             player1.power = Mathf.Clamp(player1.power, 0, maxPower);
             player2.power = Mathf.Clamp(player2.power, 0, maxPower);
 
-            bool x = player1.power == maxPower;
+            bool p1Full = player1.power == maxPower;
 
-            pb_a_1.SetBool("full", x);
+            pb_a_1.SetBool("full", p1Full);
             // The full-power announcement plays once each time the bar fills. The flag is cleared
             // when power drops, so a later refill announces again.
-            if(x && !p1maxAnnounce)
+            if(p1Full && !p1maxAnnounce)
             {
                 AudioManager.singleton.PlayAnnounce("fullpower");
                 p1maxAnnounce = true;
             }
-            if(p1maxAnnounce && !x)
+            if(p1maxAnnounce && !p1Full)
             {
                 p1maxAnnounce = false;
             }
 
-            bool y = player2.power == maxPower;
-            pb_a_2.SetBool("full", y);
-            if (y && !p2maxAnnounce)
+            bool p2Full = player2.power == maxPower;
+            pb_a_2.SetBool("full", p2Full);
+            if (p2Full && !p2maxAnnounce)
             {
                 AudioManager.singleton.PlayAnnounce("fullpower");
                 p2maxAnnounce = true;
             }
-            if (p2maxAnnounce && !y)
+            if (p2maxAnnounce && !p2Full)
             {
                 p2maxAnnounce = false;
             }
@@ -585,7 +585,7 @@ namespace JALMENIA.BB
         void Timeout()
         {
             gameStarted = false;
-            StartCoroutine("TimeOot");
+            StartCoroutine("TimeOver");
         }
 
         public void KO()
@@ -707,7 +707,7 @@ namespace JALMENIA.BB
         /// Handles time running out. Input and AI are stopped, then WhoWon compares the health
         /// bars.
         /// </summary>
-        IEnumerator TimeOot()
+        IEnumerator TimeOver()
         {
             inp1.CloseInput();
             inp2.CloseInput();

@@ -34,21 +34,21 @@ namespace JALMENIA.BB
 
         public void Reset(Vector3 targetPos, bool lookingLeft)
         {
-            var _position = targetPos;
-            _position.y += startY;
-            _position.x += states.lookingLeft ? -startX : startX;
+            var position = targetPos;
+            position.y += startY;
+            position.x += states.lookingLeft ? -startX : startX;
             
-            transform.position = _position;
+            transform.position = position;
             startPosition = transform.position;
             left = lookingLeft;
 
             // A negative x scale mirrors the sprite to face left.
-            Vector3 _scale = Vector3.one;
+            Vector3 scale = Vector3.one;
             if (lookingLeft)
-                _scale.x = -1;
+                scale.x = -1;
 
             hitBox.canDoDamage = true;
-            transform.localScale = _scale;
+            transform.localScale = scale;
 
             hitBox.onHit = OnHit;
             hitBox.damage = 20;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using JALMENIA;
 
 namespace JALMENIA.BB
 {
